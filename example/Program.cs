@@ -44,9 +44,9 @@ public static class Host
                 default: Console.WriteLine("unknown command: " + w[0]); break;
             }
         }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
+        catch (Exception e)
         {
-            Console.WriteLine("bad command or argument: " + line.Trim());
+            Console.WriteLine("bad command or argument: " + line.Trim() + " (" + e.Message + ")");
         }
     }
 
@@ -187,7 +187,7 @@ public static class Host
         {
             line.Append(" local " + go.transform.localPosition);
         }
-        Console.WriteLine(line);
+        Console.WriteLine(line.ToString());
         foreach (Transform child in go.transform)
         {
             Show(child.gameObject, path);
