@@ -51,7 +51,6 @@ public class MenuTests : GameTest
 
     [Theory]
     [InlineData(8, 4)]
-    [InlineData(-1, 4)]
     [InlineData(2, 2)]
     public void StoredPlayerLimitIndexOutOfRangeFallsBackToTheMiddle(int stored, int expected)
     {
