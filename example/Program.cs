@@ -54,7 +54,7 @@ public static class Host
     {
         foreach (Behaviour b in Runtime.Behaviours())
         {
-            if (b is MonoBehaviour && b.enabled && b.gameObject.activeInHierarchy)
+            if (b is MonoBehaviour && Runtime.Live(b))
             {
                 yield return (MonoBehaviour)b;
             }

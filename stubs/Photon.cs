@@ -83,18 +83,16 @@ public class PhotonView : UnityEngine.MonoBehaviour
     /// <summary>Runs the [PunRPC] method of that name on this object's behaviours (one client: one copy).</summary>
     public void RPC(string methodName, PhotonTargets targets, params object[] parameters)
     {
-        foreach (UnityEngine.MonoBehaviour b in GetComponents())
+        foreach (Component c in gameObject.components.ToArray())
         {
-            var m = b.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            if (m != null && m.IsDefined(typeof(PunRPC), true)) Runtime.Call(b, methodName, parameters);
+            var m = c.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (m != null && m.IsDefined(typeof(PunRPC), true)) Runtime.Call(c, methodName, parameters);
         }
     }
 
-    internal UnityEngine.MonoBehaviour[] GetComponents() { return gameObject.components.FindAll(c => c is UnityEngine.MonoBehaviour).ConvertAll(c => (UnityEngine.MonoBehaviour)c).ToArray(); }
-
     internal void Serialize(PhotonStream stream)
     {
-        foreach (UnityEngine.MonoBehaviour b in GetComponents()) Runtime.Call(b, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+        foreach (Component c in gameObject.components.ToArray()) Runtime.Call(c, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
     }
 }
 
