@@ -56,9 +56,12 @@ public class BombManager : MonoBehaviour {
             if(Vector3.Distance(p.transform.position, transform.position) < radius  )
             {
                 print(gameObject.transform.position - transform.position);
-                // Every client runs Explode on its own copy, so each one sends this RPC for each
-                // player in range.
-                p.GetComponent<PhotonView>().RPC("DamageRemote", PhotonTargets.All, new int[]{45, damage, 2 }, GetComponent<PhotonView>().owner.ID);
+                // Every client runs Explode on its own copy, but only the owner's copy sends this RPC,
+                // so each player in range is damaged once.
+                if (GetComponent<PhotonView>().isMine)
+                {
+                    p.GetComponent<PhotonView>().RPC("DamageRemote", PhotonTargets.All, new int[]{45, damage, 2 }, GetComponent<PhotonView>().owner.ID);
+                }
 
             }
 

@@ -425,7 +425,7 @@ public class ConnectMenu : Photon.MonoBehaviour
 
     /// <summary>
     /// The index is the room's position in the current list, as written into the row name by
-    /// ShowRoomLists; a refresh between drawing and pressing can shift it.
+    /// ShowRoomLists, which redraws the rows whenever that list is replaced.
     /// </summary>
     public void act_JoinRoom(int whichRoom)
     {
@@ -858,14 +858,20 @@ public class ConnectMenu : Photon.MonoBehaviour
         // drawn.
         yield return new WaitForSeconds(0.75f);
         this.currentPing = PhotonNetwork.GetPing();
-        this.availableRooms = PhotonNetwork.GetRoomList();
+        // The list replaces availableRooms only when its rows are drawn, so a row pressed in
+        // between still indexes the list it was drawn from.
+        RoomInfo[] roomList = PhotonNetwork.GetRoomList();
         yield return new WaitForSeconds(1f);
+        this.availableRooms = roomList;
         ShowRoomLists();
         this.refreshingRooms = false;
     }
 
     private IEnumerator JoinCreateRoom(string newRoomName, string newMapName, int newMaxPlayers, string newGameMode, float roundDuration, int newKillLimit)
     {
+        // An error text from an earlier attempt is cleared, so Update shows the connecting screen
+        // for this one.
+        GameSettings.errorText = string.Empty;
         loadingMap = true;
 
         print("Begin joining/creating new room");

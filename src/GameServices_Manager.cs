@@ -18,13 +18,14 @@ public class GameServices_Manager : MonoBehaviour {
 	
 	public void act_ShowLeaderBoards() {
 		SA_Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardsUI();
+		UM_GameServiceManager.ActionScoreSubmitted -= HandleActionScoreSubmitted;
 		UM_GameServiceManager.ActionScoreSubmitted += HandleActionScoreSubmitted;
 		SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore("Top Soldiers", cMenu.rating);
 	}
 	
 	private void OnPlayerConnected() {
 		lbl_GameCenterInfo.text = "Connected";
-		UM_GameServiceManager.ActionScoreSubmitted += HandleActionScoreSubmitted;
+		UM_GameServiceManager.ActionScoreSubmitted -= HandleActionScoreSubmitted;
 
 		UM_GameServiceManager.ActionScoreSubmitted += HandleActionScoreSubmitted;
 		SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore("Top Soldiers", cMenu.rating);
@@ -32,6 +33,12 @@ public class GameServices_Manager : MonoBehaviour {
 	
 	private void OnPlayerDisconnected() {
 		lbl_GameCenterInfo.text = "Disconnected";
+	}
+
+	private void OnDestroy() {
+		UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
+		UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
+		UM_GameServiceManager.ActionScoreSubmitted -= HandleActionScoreSubmitted;
 	}
 	
 	/// <summary>

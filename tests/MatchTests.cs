@@ -148,12 +148,17 @@ public class MatchTests : GameTest
     {
         EnterRoom("TDM");
         PhotonPlayer eve = PhotonCloud.AddPlayer("Eve", new ExitGames.Client.Photon.Hashtable());
+        Do("player Fay 2 10 0 0");
         GameObject bomb = PhotonCloud.Spawn(eve, "Bomb", Vector3.zero);
         PhotonCloud.Send(bomb.GetComponent<PhotonView>(), 2.5f, new Vector3(10, 0, 0), Quaternion.identity);
         Do("wait 0.5");
         float x = bomb.transform.position.x;
         Assert.True(x > 5 && x < 10);
         Assert.InRange(bomb.GetComponent<BombManager>().explodeTime, 2f, 2.49f);
+        // Only the owner's client sends the damage, so our copy's explosion adds none.
+        Do("wait 3");
+        Assert.True(bomb.GetComponent<BombManager>().bombFX.activeSelf);
+        Assert.Equal(100, PlayerOf("Fay").health);
     }
 
     [Fact]

@@ -117,6 +117,9 @@ public class MenuTests : GameTest
         Do("click act_ShowLeaderBoards");
         Assert.Contains("Top Soldiers: 1500", log.ToString());
         Assert.Equal(2, Regex.Matches(log.ToString(), "score 1500 submitted to Top Soldiers").Count);
+        // After a battle the menu's new manager alone submits on connect; the destroyed one is gone.
+        Do("click act_CreateBattle", "wait 2", "click act_LeaveRoom", "wait 3");
+        Assert.Equal(3, Regex.Matches(log.ToString(), "score 1500 submitted to Top Soldiers").Count);
     }
 
     [Fact]
