@@ -977,38 +977,38 @@ public class ConnectMenu : Photon.MonoBehaviour
         {
             // A battle map scene must hold a "_ReferencePoints" object with "WelcomeCamera",
             // "BuySpots", "Ladders" and "SpawnPoints" children, or the lookups below return null.
-            Transform transform = GameObject.Find("_ReferencePoints").transform;
-            Transform transform2 = transform.Find("WelcomeCamera");
+            Transform referencePoints = GameObject.Find("_ReferencePoints").transform;
+            Transform welcomeCamera = referencePoints.Find("WelcomeCamera");
             // The room controller is placed at the welcome camera's pose, and must exist before
             // the buy spots and spawn lists below, which are linked to it.
-            GameObject gameObject = UnityEngine.Object.Instantiate(this.roomControllerPrefab, transform2.position, transform2.rotation) as GameObject;
-            RoomController component = gameObject.GetComponent<RoomController>();
-            Transform transform3 = transform.Find("BuySpots");
-            foreach (Transform transform4 in transform3)
+            GameObject roomControllerObject = UnityEngine.Object.Instantiate(this.roomControllerPrefab, welcomeCamera.position, welcomeCamera.rotation) as GameObject;
+            RoomController roomController = roomControllerObject.GetComponent<RoomController>();
+            Transform buySpots = referencePoints.Find("BuySpots");
+            foreach (Transform buySpotPoint in buySpots)
             {
-                GameObject gameObject2 = UnityEngine.Object.Instantiate(this.buySpotPrefab, transform4.position, transform4.rotation) as GameObject;
-                AmmoSpot component2 = gameObject2.GetComponent<AmmoSpot>();
-                component2.rc = component;
-                component2.thisT = gameObject2.transform;
+                GameObject buySpot = UnityEngine.Object.Instantiate(this.buySpotPrefab, buySpotPoint.position, buySpotPoint.rotation) as GameObject;
+                AmmoSpot ammoSpot = buySpot.GetComponent<AmmoSpot>();
+                ammoSpot.rc = roomController;
+                ammoSpot.thisT = buySpot.transform;
             }
-            Transform transform5 = transform.Find("Ladders");
-            foreach (Transform transform6 in transform5)
+            Transform ladders = referencePoints.Find("Ladders");
+            foreach (Transform ladder in ladders)
             {
-                transform6.gameObject.AddComponent<LadderScript>();
+                ladder.gameObject.AddComponent<LadderScript>();
             }
-            Transform transform7 = transform.Find("SpawnPoints");
-            foreach (Transform transform8 in transform7)
+            Transform spawnPoints = referencePoints.Find("SpawnPoints");
+            foreach (Transform spawnPoint in spawnPoints)
             {
                 // Spawn points are sorted by name prefix; a point whose name begins with neither
                 // prefix is ignored, and the two checks are separate, so one name could match only
                 // one prefix in practice.
-                if (transform8.name.StartsWith("TeamASpawn"))
+                if (spawnPoint.name.StartsWith("TeamASpawn"))
                 {
-                    component.teamASpawnPoints.Add(transform8);
+                    roomController.teamASpawnPoints.Add(spawnPoint);
                 }
-                if (transform8.name.StartsWith("TeamBSpawn"))
+                if (spawnPoint.name.StartsWith("TeamBSpawn"))
                 {
-                    component.teamBSpawnPoints.Add(transform8);
+                    roomController.teamBSpawnPoints.Add(spawnPoint);
                 }
             }
             // Once the map is set up this menu object is removed, since DontDestroyOnLoad would
