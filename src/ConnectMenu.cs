@@ -553,25 +553,20 @@ public class ConnectMenu : Photon.MonoBehaviour
                 go.GetComponent<UIRect>().rightAnchor.absolute = 0;
 
                 go.name = "_ValueJoinroomPrefab" + sira;
-                UILabel t1 = GetComponentInChildren<UILabel>();
-                UILabel t2 = GetComponentInChildren<UILabel>();
-                UILabel t3 = GetComponentInChildren<UILabel>();
-                UILabel t4 = GetComponentInChildren<UILabel>();
-                UILabel t5 = GetComponentInChildren<UILabel>();
                 // Each row prefab is expected to hold at least five labels in this order: name,
                 // map, mode, player count, and a label whose parent carries the row index.
-                t1 = go.GetComponentsInChildren<UILabel>()[0];
-                t1.text = availableRooms[i].name;
-                t2 = go.GetComponentsInChildren<UILabel>()[1];
-                t2.text = (string)availableRooms[i].customProperties["MapName"];
-                t3 = go.GetComponentsInChildren<UILabel>()[2];
-                t3.text = (string)availableRooms[i].customProperties["GameMode"];
-                t4 = go.GetComponentsInChildren<UILabel>()[3];
-                t4.text = availableRooms[i].playerCount + " / " + availableRooms[i].maxPlayers;
-                t5 = go.GetComponentsInChildren<UILabel>()[4];
+                UILabel lblName = go.GetComponentsInChildren<UILabel>()[0];
+                lblName.text = availableRooms[i].name;
+                UILabel lblMap = go.GetComponentsInChildren<UILabel>()[1];
+                lblMap.text = (string)availableRooms[i].customProperties["MapName"];
+                UILabel lblMode = go.GetComponentsInChildren<UILabel>()[2];
+                lblMode.text = (string)availableRooms[i].customProperties["GameMode"];
+                UILabel lblPlayers = go.GetComponentsInChildren<UILabel>()[3];
+                lblPlayers.text = availableRooms[i].playerCount + " / " + availableRooms[i].maxPlayers;
+                UILabel lblJoin = go.GetComponentsInChildren<UILabel>()[4];
                 // The row index is stored in the parent's name so the button can report which room
                 // was picked.
-                t5.transform.parent.name = sira.ToString();
+                lblJoin.transform.parent.name = sira.ToString();
 
                 go.transform.localScale = new Vector3(1, 1, 1);
                 go.transform.localPosition = new Vector3(0, positiony, 0);

@@ -533,21 +533,17 @@ public class RoomNGUI_Controller : MonoBehaviour
 				t.GetComponent<UIRect>().rightAnchor.absolute = 0;
 				
 				t.name = "_PlayerPrefab" + sira;
-				UILabel lblPlayerName = GetComponentInChildren<UILabel>();
-				UILabel lblPlayerKill = GetComponentInChildren<UILabel>();
-				UILabel lblPlayerDeaths = GetComponentInChildren<UILabel>();
-				UILabel lblPlayerPing = GetComponentInChildren<UILabel>();
 				
-				lblPlayerName = t.GetComponentsInChildren<UILabel>() [0];
+				UILabel lblPlayerName = t.GetComponentsInChildren<UILabel>() [0];
 				lblPlayerName.text = teamTmp[i].name;
 				
-				lblPlayerKill = t.GetComponentsInChildren<UILabel>() [1];
+				UILabel lblPlayerKill = t.GetComponentsInChildren<UILabel>() [1];
 				lblPlayerKill.text = teamTmp[i].customProperties["Kills"].ToString();
 				
-				lblPlayerDeaths = t.GetComponentsInChildren<UILabel>() [2];
+				UILabel lblPlayerDeaths = t.GetComponentsInChildren<UILabel>() [2];
 				lblPlayerDeaths.text = teamTmp[i].customProperties["Deaths"].ToString();
 				
-				lblPlayerPing = t.GetComponentsInChildren<UILabel>() [3];
+				UILabel lblPlayerPing = t.GetComponentsInChildren<UILabel>() [3];
 				lblPlayerPing.text = teamTmp[i].customProperties["Ping"].ToString();
 				
 				t.transform.localScale = new Vector3(1,1,1);
@@ -573,9 +569,8 @@ public class RoomNGUI_Controller : MonoBehaviour
 			t.GetComponent<UIRect>().rightAnchor.absolute = 0;
 			
 			t.name = "_ReportPrefab" + sira;
-			UILabel lblActionReport= GetComponentInChildren<UILabel>();
 			
-			lblActionReport = t.GetComponentsInChildren<UILabel>() [0];
+			UILabel lblActionReport = t.GetComponentsInChildren<UILabel>() [0];
 			lblActionReport.text = rc.actionReports[i].leftText + " " + rc.actionReports[i].middleText + " " + rc.actionReports[i].rightText;
 			
 			t.transform.localScale = new Vector3(1,1,1);
