@@ -425,12 +425,12 @@ public class RoomNGUI_Controller : MonoBehaviour
 		
 		if (isSetted)
 		{
-			int kurta = EncryptedPlayerPrefs.GetInt("deaths");
-			int kalleme = EncryptedPlayerPrefs.GetInt("kills");
+			int deaths = EncryptedPlayerPrefs.GetInt("deaths");
+			int kills = EncryptedPlayerPrefs.GetInt("kills");
 
 			// Rating is 1500 + kills - deaths, so 12 kills and 5 deaths give 1507.
-			lbl_Rating.text = (1500 + kalleme - kurta).ToString();
-            print(kalleme+" "+kurta);
+			lbl_Rating.text = (1500 + kills - deaths).ToString();
+            print(kills+" "+deaths);
 			lbl_Time.text = rc.roundTimeString;
 			lbl_Money.text = (GameSettings.cnst - rc.totalCash).ToString();
 			lbl_armoryMoney.text = (GameSettings.cnst - rc.totalCash).ToString();
