@@ -636,24 +636,16 @@ public class ConnectMenu : Photon.MonoBehaviour
             }
             GUI.enabled = true;
             GUILayout.Space(50f);
-            this.roomBrowserScroll = GUILayout.BeginScrollView(this.roomBrowserScroll, true, true, new GUILayoutOption[]
-            {
-                GUILayout.Height(this.browseWindowSize.y - 115f)
-            });
+            this.roomBrowserScroll = GUILayout.BeginScrollView(this.roomBrowserScroll, true, true, GUILayout.Height(this.browseWindowSize.y - 115f));
             if (!this.refreshingRooms)
             {
                 if (this.availableRooms.Length == 0)
                 {
                     GUILayout.Space(15f);
-                    GUILayout.BeginHorizontal(new GUILayoutOption[]
-                    {
-                    });
+                    GUILayout.BeginHorizontal();
                     {
                         GUILayout.Space(15f);
-                        GUILayout.Label("No rooms created at the moment, be first one to create", new GUILayoutOption[]
-                        {
-                            GUILayout.Width(this.browseWindowSize.x - 50f)
-                        });
+                        GUILayout.Label("No rooms created at the moment, be first one to create", GUILayout.Width(this.browseWindowSize.x - 50f));
                     }
                     GUILayout.EndHorizontal();
                 }
@@ -669,40 +661,18 @@ public class ConnectMenu : Photon.MonoBehaviour
                         {
                             GUI.color = Color.white;
                         }
-                        GUILayout.BeginHorizontal("box", new GUILayoutOption[]
-                        {
-                        });
+                        GUILayout.BeginHorizontal("box");
                         {
                             GUI.color = ((this.selectedRoom == i) ? Color.yellow : Color.white);
-                            GUILayout.Label(this.availableRooms[i].name, new GUILayoutOption[]
-                            {
-                                GUILayout.Width(260f),
-                                GUILayout.Height(20f)
-                            });
+                            GUILayout.Label(this.availableRooms[i].name, GUILayout.Width(260f), GUILayout.Height(20f));
                             GUILayout.Space(18f);
-                            GUILayout.Label((string)this.availableRooms[i].customProperties["GameMode"], new GUILayoutOption[]
-                            {
-                                GUILayout.Width(90f),
-                                GUILayout.Height(20f)
-                            });
+                            GUILayout.Label((string)this.availableRooms[i].customProperties["GameMode"], GUILayout.Width(90f), GUILayout.Height(20f));
                             GUILayout.Space(18f);
-                            GUILayout.Label(this.availableRooms[i].playerCount.ToString() + " / " + this.availableRooms[i].maxPlayers.ToString(), new GUILayoutOption[]
-                            {
-                                GUILayout.Width(90f),
-                                GUILayout.Height(20f)
-                            });
+                            GUILayout.Label(this.availableRooms[i].playerCount.ToString() + " / " + this.availableRooms[i].maxPlayers.ToString(), GUILayout.Width(90f), GUILayout.Height(20f));
                             GUILayout.Space(18f);
-                            GUILayout.Label((string)this.availableRooms[i].customProperties["MapName"], new GUILayoutOption[]
-                            {
-                                GUILayout.Width(90f),
-                                GUILayout.Height(20f)
-                            });
+                            GUILayout.Label((string)this.availableRooms[i].customProperties["MapName"], GUILayout.Width(90f), GUILayout.Height(20f));
                             GUILayout.Space(18f);
-                            GUILayout.Label(this.currentPing.ToString(), new GUILayoutOption[]
-                            {
-                                GUILayout.Width(90f),
-                                GUILayout.Height(20f)
-                            });
+                            GUILayout.Label(this.currentPing.ToString(), GUILayout.Width(90f), GUILayout.Height(20f));
                         }
                         GUILayout.EndHorizontal();
                         // Hover and selection are tested against the rectangle of the row just
@@ -716,9 +686,7 @@ public class ConnectMenu : Photon.MonoBehaviour
                             }
                         }
                     }
-                    GUILayout.BeginVertical(new GUILayoutOption[]
-                    {
-                    });
+                    GUILayout.BeginVertical();
                     {
                         GUILayout.FlexibleSpace();
                     }
@@ -741,7 +709,7 @@ public class ConnectMenu : Photon.MonoBehaviour
         else //create room
         {
             GUI.Label(new Rect(15f, 40f, 300f, 30f), "Room Name");
-            this.roomName = GUI.TextField(new Rect(15f, 70f, (float)((int)(this.browseWindowSize.x * 0.75f)), 25f), this.roomName, 55);
+            this.roomName = GUI.TextField(new Rect(15f, 70f, (int)(this.browseWindowSize.x * 0.75f), 25f), this.roomName, 55);
             GUI.Label(new Rect(15f, 100f, 300f, 30f), "Player Limit");
             // Each arrow is disabled at the end of its range, keeping the index inside the array
             // it reads.
@@ -805,11 +773,11 @@ public class ConnectMenu : Photon.MonoBehaviour
                 this.selectedMap++;
             }
             GUI.enabled = true;
-            GUI.DrawTexture(new Rect(15f, 285f, 300f, 150f), (!(this.availableMaps[this.selectedMap].mapPreview != null)) ? this.defaultMapPreview : this.availableMaps[this.selectedMap].mapPreview);
+            GUI.DrawTexture(new Rect(15f, 285f, 300f, 150f), (this.availableMaps[this.selectedMap].mapPreview == null) ? this.defaultMapPreview : this.availableMaps[this.selectedMap].mapPreview);
             if (GUI.Button(new Rect(this.browseWindowSize.x - 90f, this.browseWindowSize.y - 40f, 75f, 25f), "Create"))
             {
                 // Round length is picked by game mode index: TDM gets 600 seconds and FFA 900.
-                base.StartCoroutine(this.JoinCreateRoom(this.roomName, this.availableMaps[this.selectedMap].mapName, this.playerLimits[this.selectedPlayerLimit], this.gameModes[this.selectedGameMode], (float)this.roundDurations[this.selectedGameMode], (!(this.gameModes[this.selectedGameMode] == "FFA")) ? (-1) : this.killLimits[this.selectedKillLimit]));
+                base.StartCoroutine(this.JoinCreateRoom(this.roomName, this.availableMaps[this.selectedMap].mapName, this.playerLimits[this.selectedPlayerLimit], this.gameModes[this.selectedGameMode], this.roundDurations[this.selectedGameMode], (this.gameModes[this.selectedGameMode] != "FFA") ? -1 : this.killLimits[this.selectedKillLimit]));
                 // The chosen indices are saved so Start can restore them next time.
                 PlayerPrefs.SetInt(this.playerLimitPrefsName, this.selectedPlayerLimit);
                 PlayerPrefs.SetInt(this.gameModePrefsName, this.selectedGameMode);
