@@ -453,7 +453,7 @@ public class RoomNGUI_Controller : MonoBehaviour
 			if((!rc.ourPlayer) || (rc.timeToPurchase > 0 ))
 			{
 				//default text override
-				if(gamePlayScreen.activeSelf == true)
+				if(gamePlayScreen.activeSelf)
 				{
 					string tmpString = "Tap ARMORY to open buy menu";
 					tmpString += ((rc.timeToPurchase > 0) && rc.ourPlayer) ? " - " + rc.timeToPurchase.ToString() + " seconds left" : string.Empty;
